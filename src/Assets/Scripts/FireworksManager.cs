@@ -317,6 +317,7 @@ public class FireworksManager : MonoBehaviour
                     firework.Fire(0, maxVel - Mathf.Abs(k - (amountToSpawn - 1)));
                     firework.transform.position = new Vector2(xpos, ypos);
                     break;
+                case FireworkPattern.Three_Straight:
                 case FireworkPattern.Horizontal:
                     xpos = -horizontalSpacing + (k * (horizontalSpacing * 2 / (amountToSpawn - 1)));
                     firework.Fire(0, 16.5f);
@@ -394,7 +395,7 @@ public class FireworksManager : MonoBehaviour
 
         for (int i = 0;i < activeCount;i++)
         {
-            StartCoroutine(fireworkPool.activePool[i].GetComponent<Firework>().ReturnFirework());
+            StartCoroutine(fireworkPool.activePool[i].GetComponent<Firework>().ReturnFirework(0f));
         }
     }
 

@@ -55,7 +55,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public void RestorePurchases()
     {
-
+        extensions.GetExtension<IAppleExtensions>().RestoreTransactions(result => Debug.Log("Restore purchases: " + result));
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)

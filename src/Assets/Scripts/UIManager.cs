@@ -440,7 +440,7 @@ public class UIManager: MonoBehaviour
 
     internal void Retry()
     {
-        if (GameManager.Instance.currentState != GameState.Playing)
+        if (GameManager.Instance.currentState != GameState.Menu)
         {
             return;
         }
@@ -482,7 +482,7 @@ public class UIManager: MonoBehaviour
 
     public void ShowRewardedVideoPanel()
     {
-        if (GameManager.Instance.currentState != GameState.Playing)
+        if (GameManager.Instance.currentState != GameState.Menu)
         {
             return;
         }

@@ -181,7 +181,8 @@ public class ShopManager : MonoBehaviour
             }
             else
             {
-                Debug.Log("Set firework TODO");
+                currentActiveFireworksColor = selected.id;
+                ColorManager.Instance.SetColors(new List<Color> { fireworks[selected.id].fireworkColor });
             }
         }
         else

@@ -13,11 +13,11 @@ public class StringUtils : MonoBehaviour
 
 		if (value >= 1000 && value < 10000)
 		{			
-			o = ((Mathf.FloorToInt(value * .01f) * .1)).ToString() + "K"; 
+			o = ((Mathf.FloorToInt(value * .01f) * .1)).ToString("G15") + "K"; 
 		}
 		else if (value >= 10000 && value < 100000)
 		{			
-			o = ((Mathf.FloorToInt(value * .01f) * .1)).ToString() + "K"; 
+			o = ((Mathf.FloorToInt(value * .01f) * .1)).ToString("G15") + "K"; 
 		}
 		else if (value >= 100000 && value < 1000000)
 		{			
@@ -25,15 +25,15 @@ public class StringUtils : MonoBehaviour
 		}
 		else if (value >= 1000000 && value < 10000000)
 		{			
-			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString() + "M"; 
+			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString("G15") + "M"; 
 		}
 		else if (value >= 10000000 && value < 100000000)
 		{			
-			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString() + "M"; 
+			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString("G15") + "M"; 
 		}
 		else if (value >= 100000000 && value < 1000000000)
 		{			
-			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString() + "M"; 
+			o = ((Mathf.FloorToInt(value * .00001f) * .1)).ToString("G15") + "M"; 
 		}
 		else
 		{

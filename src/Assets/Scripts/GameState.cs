@@ -1,0 +1,8 @@
+public enum GameState
+{
+    Menu,
+    Tutorial,
+    Playing,
+    Paused,
+    Animating
+}
