@@ -230,7 +230,9 @@ public class JobTests : GameTest
         Run("next");
         Assert.Contains("priceText: 500", Show());
         Assert.Contains("not there", Run("buy"));
+        Scene.shop.BuyRandomItem();
         Assert.Equal(400, Manager.coins);
+        Assert.True(Scene.shop.CheckIfRandomCanBeBought());
     }
 
     [Fact]
