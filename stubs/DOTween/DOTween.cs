@@ -14,8 +14,7 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InBack, OutBack, InOutBack
+        Linear, OutSine, InOutSine, OutCubic, OutExpo, InOutExpo, InCirc, OutCirc, InBack, OutBack, InOutBack
     }
 
     public enum LoopType
@@ -89,7 +88,6 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static float timeScale = 1f;
         internal static readonly List<Tween> tweens = new List<Tween>();
         static DOTweenComponent component;
 
@@ -108,7 +106,7 @@ namespace DG.Tweening
                         t.Kill();
                         continue;
                     }
-                    t.Advance((t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime) * t.timeScale * timeScale);
+                    t.Advance((t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime) * t.timeScale);
                 }
             }
 

@@ -9,9 +9,7 @@ namespace AATKit
     {
         public enum Consent
         {
-            OBTAINED,
-            WITHHELD,
-            UNKNOWN
+            WITHHELD
         }
 
         public bool ShouldReportUsingAlternativeBundleId;
@@ -30,7 +28,6 @@ namespace AATKit
 
         public enum BannerAlignment
         {
-            TopCenter,
             BottomCenter
         }
 

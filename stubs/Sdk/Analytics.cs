@@ -6,9 +6,7 @@ namespace GameAnalyticsSDK
 {
     public enum GAProgressionStatus
     {
-        Undefined,
         Start,
-        Complete,
         Fail
     }
 

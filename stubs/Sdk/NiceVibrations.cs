@@ -5,12 +5,7 @@ namespace MoreMountains.NiceVibrations
 {
     public enum HapticTypes
     {
-        Selection,
-        Success,
-        Warning,
-        Failure,
         LightImpact,
-        MediumImpact,
         HeavyImpact
     }
 

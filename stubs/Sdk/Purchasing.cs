@@ -8,30 +8,22 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        PurchasingUnavailable
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        PaymentDeclined,
-        UserCancelled,
-        Unknown
+        PaymentDeclined
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public interface IStoreExtension
@@ -64,7 +56,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class Product
@@ -96,7 +87,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new Product { definition = new ProductDefinition { id = id, type = type } });
+            products.Add(new Product { definition = new ProductDefinition { id = id } });
             return this;
         }
     }

@@ -129,7 +129,6 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -147,7 +146,6 @@ namespace UnityEngine
     {
         public Color startColor = Color.white;
         public float startSize = 1f, startSpeed = 5f;
-        public bool isPlaying { get; private set; }
 
         public struct MainModule
         {
@@ -165,12 +163,10 @@ namespace UnityEngine
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void Clear(bool withChildren = true)

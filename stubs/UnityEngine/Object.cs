@@ -61,11 +61,6 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         static GameObject CloneHierarchy(GameObject source, Dictionary<object, object> map)
         {
             GameObject copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
