@@ -185,8 +185,9 @@ internal sealed class SceneBuilder
     static HorizontalScrollSnap ScrollList(string name, Transform parent)
     {
         GameObject list = Node(name, parent);
-        list.AddComponent<ScrollRect>().content = (RectTransform)Node("content", list.transform).transform;
-        list.GetComponent<ScrollRect>().content.gameObject.AddComponent<HorizontalLayoutGroup>();
+        GameObject content = Node("content", list.transform);
+        content.AddComponent<HorizontalLayoutGroup>();
+        list.AddComponent<ScrollRect>().content = (RectTransform)content.transform;
         return list.AddComponent<HorizontalScrollSnap>();
     }
 

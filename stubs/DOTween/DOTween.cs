@@ -134,7 +134,12 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Play(null, duration, () =>
+            return To(null, getter, setter, endValue, duration);
+        }
+
+        internal static Tweener To(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            return Play(target, duration, () =>
             {
                 float from = getter();
                 return t => setter(Lerp(from, endValue, t));
@@ -214,16 +219,12 @@ namespace DG.Tweening
     {
         static Tweener Fade(object target, DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
         {
-            return DOTween.Play(target, duration, () =>
+            return DOTween.To(target, () => getter().a, a =>
             {
-                float from = getter().a;
-                return t =>
-                {
-                    Color c = getter();
-                    c.a = DOTween.Lerp(from, endValue, t);
-                    setter(c);
-                };
-            });
+                Color c = getter();
+                c.a = a;
+                setter(c);
+            }, endValue, duration);
         }
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
@@ -243,20 +244,12 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return DOTween.Play(target, duration, () =>
-            {
-                float from = target.alpha;
-                return t => target.alpha = DOTween.Lerp(from, endValue, t);
-            });
+            return DOTween.To(target, () => target.alpha, a => target.alpha = a, endValue, duration);
         }
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)
         {
-            return DOTween.Play(target, duration, () =>
-            {
-                float from = target.fillAmount;
-                return t => target.fillAmount = DOTween.Lerp(from, endValue, t);
-            });
+            return DOTween.To(target, () => target.fillAmount, f => target.fillAmount = f, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -279,20 +272,12 @@ namespace DG.Tweening
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, duration, () =>
-            {
-                float from = target.anchoredPosition.x;
-                return t => target.anchoredPosition = new Vector2(DOTween.Lerp(from, endValue, t), target.anchoredPosition.y);
-            });
+            return DOTween.To(target, () => target.anchoredPosition.x, x => target.anchoredPosition = new Vector2(x, target.anchoredPosition.y), endValue, duration);
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, duration, () =>
-            {
-                float from = target.anchoredPosition.y;
-                return t => target.anchoredPosition = new Vector2(target.anchoredPosition.x, DOTween.Lerp(from, endValue, t));
-            });
+            return DOTween.To(target, () => target.anchoredPosition.y, y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), endValue, duration);
         }
 
         public static Tweener DOShakeAnchorPos(this RectTransform target, float duration, float strength = 100f, int vibrato = 10)
