@@ -20,7 +20,7 @@ public class JobTests : GameTest
         Assert.Contains("coins: 2.5K", show);
         Assert.Equal(1f, Scene.ui.logo.transform.localScale.x);
         Assert.Equal(GameState.Menu, Manager.currentState);
-        Assert.True(AATKitBinding.HasAdForPlacement("BannerPlacement"));
+        Assert.True(AATKitBinding.inView.Contains("BannerPlacement"));
     }
 
     [Fact]
@@ -55,6 +55,20 @@ public class JobTests : GameTest
         Assert.Contains("scoreText: 100", Show());
         Assert.Contains("sound: firework_", Log);
         Assert.Contains("haptic: LightImpact", Log);
+
+        // While every pooled source still plays, a new one joins the pool and is used again.
+        AudioSource[] pool = SoundManager.Instance.GetComponents<AudioSource>();
+        foreach (AudioSource busy in pool)
+        {
+            busy.clip = new AudioClip { length = 60f };
+            busy.Play();
+        }
+        for (int i = 0; i < 2; i++)
+        {
+            Run("wait 1");
+            SoundManager.Instance.PlaySFX("firework_1", false);
+        }
+        Assert.Equal(pool.Length + 1, SoundManager.Instance.GetComponents<AudioSource>().Length);
     }
 
     [Fact]
@@ -148,6 +162,11 @@ public class JobTests : GameTest
         Assert.All(inFlight, f => Assert.True(f.removed));
         Assert.Contains("currentHPText: HP 100", Show());
         Await(f => !inFlight.Contains(f));
+
+        AATKitBinding.loaded.Remove("RewardedVideoPlacement");
+        bool failed = false;
+        AddApptrManager.Instance.ShowRewardedVideo(null, () => failed = true);
+        Assert.True(failed);
     }
 
     [Fact]
@@ -248,6 +267,16 @@ public class JobTests : GameTest
         Run("retry", "wait 2");
         Assert.NotEqual(before, Scene.ui.currentBackground.name);
         Assert.Contains(Scene.ui.currentBackground.name, new[] { "NEW YORK", "PARIS", "TOKYO" });
+
+        // PARIS's buy button, beside the centred NEW YORK, buys TOKYO, which takes NEW YORK's place in the list.
+        Start("tutorial_done=1 coins=1000");
+        Run("shop", "wait 1");
+        Scene.shop.skylineShopItems[1].Buy();
+        Run("wait 1", "shuffle", "shop", "wait 1", "play", "wait 1");
+        GameOver();
+        Run("retry", "wait 2");
+        Assert.Equal("NEW YORK", Scene.ui.currentBackground.name);
+        Assert.Equal("NEW YORK logo", Scene.ui.logo1.sprite.name);
     }
 
     [Fact]
@@ -276,10 +305,10 @@ public class JobTests : GameTest
         Run("noads");
         Assert.Equal(1, PlayerPrefs.GetInt("premium"));
         Assert.False(Scene.iap.noAdsButton.activeSelf);
-        Assert.False(AATKitBinding.HasAdForPlacement("BannerPlacement"));
+        Assert.False(AATKitBinding.inView.Contains("BannerPlacement"));
         Start("tutorial_done=1");
         Assert.Equal(1, PlayerPrefs.GetInt("premium"));
-        Assert.False(AATKitBinding.HasAdForPlacement("BannerPlacement"));
+        Assert.False(AATKitBinding.inView.Contains("BannerPlacement"));
     }
 
     [Fact]

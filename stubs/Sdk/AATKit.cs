@@ -1,5 +1,5 @@
 // Stand-in for the AddApptr AATKit ads SDK: a placement has an ad once auto-reload was started on it;
-// showing it sends the ad callbacks to the object named in Init; the banner being shown or removed is logged.
+// showing it sends the ad callbacks to the object named in Init; a banner added to or removed from the view is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,12 +35,14 @@ namespace AATKit
         static string receiver;
         static readonly Dictionary<string, PlacementSize> placements = new Dictionary<string, PlacementSize>();
         internal static readonly HashSet<string> loaded = new HashSet<string>();
+        internal static readonly HashSet<string> inView = new HashSet<string>();
 
         public static void Init(string gameObjectName, AATKitConfiguration configuration)
         {
             receiver = gameObjectName;
             placements.Clear();
             loaded.Clear();
+            inView.Clear();
         }
 
         public static void CreatePlacement(string placementName, PlacementSize size)
@@ -56,15 +58,17 @@ namespace AATKit
         {
             loaded.Add(placementName);
             Send("OnHaveAd", placementName);
-            if (placements[placementName] == PlacementSize.BannerAuto)
-            {
-                Debug.Log("ads: banner shown");
-            }
+        }
+
+        public static void AddPlacementToView(string placementName)
+        {
+            inView.Add(placementName);
+            Debug.Log("ads: banner shown");
         }
 
         public static void RemovePlacementFromView(string placementName)
         {
-            loaded.Remove(placementName);
+            inView.Remove(placementName);
             Debug.Log("ads: banner removed");
         }
 

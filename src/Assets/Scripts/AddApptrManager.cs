@@ -152,6 +152,7 @@ public class AddApptrManager : MonoBehaviour
 
 	internal void ShowBanner ()
 	{
+		AATKitBinding.AddPlacementToView(bannerId);
 		AATKitBinding.StartPlacementAutoReload(bannerId);
 	}
 
@@ -170,6 +171,7 @@ public class AddApptrManager : MonoBehaviour
         this.rewardedSuccess = rewardedSuccess;
         this.rewardedFailed = rewardedFailed;
 
-        AATKitBinding.ShowPlacement(rewardedId);	
+        if (!AATKitBinding.ShowPlacement(rewardedId) && rewardedFailed != null)
+            rewardedFailed();
 	}
 }

@@ -154,7 +154,7 @@ public class ShopManager : MonoBehaviour
         {
             SkylineShopItem newSkyline = RandomSkyline(current);
 
-            skylineScrollList.MoveToPage(skylines.IndexOf(newSkyline));
+            skylineScrollList.MoveToPage(skylineShopItems[skylines.IndexOf(newSkyline)].transform.GetSiblingIndex());
             UIManager.Instance.SetParallax(newSkyline.parallax);
             ColorManager.Instance.SetColors(newSkyline.fireworkColors);
         }

@@ -106,6 +106,7 @@ public class SoundManager : MonoBehaviour
         }
 
         source = gameObject.AddComponent<AudioSource>();
+        sfxSources = GetComponents<AudioSource>();
 
         return source;
     }
