@@ -129,7 +129,7 @@ public class FireworksManager : MonoBehaviour
 
     private void UpdatePerfectHitTimer()
     {
-        perfectHitTimer -= Time.deltaTime * 1f;
+        perfectHitTimer -= Time.deltaTime;
 
         if (perfectHitTimer <= 0)
         {
@@ -154,8 +154,8 @@ public class FireworksManager : MonoBehaviour
 
     private void UpdateSpawnTimer()
     {
-        spawnTimer -= Time.deltaTime * 1f;
-        activeFireworkCheckTimer -= Time.deltaTime * 1f;
+        spawnTimer -= Time.deltaTime;
+        activeFireworkCheckTimer -= Time.deltaTime;
         if (spawnTimer <= 0)
         {
             spawnTimer = timeBetweenSpawns;
@@ -424,8 +424,7 @@ public class FireworksManager : MonoBehaviour
 
     internal string GetRandomRewardingWord()
     {
-        string result = rewardingWords[Random.Range(0, rewardingWords.Count)];
-        return result;
+        return rewardingWords[Random.Range(0, rewardingWords.Count)];
     }
 
     internal void PerfectHit()
@@ -438,7 +437,7 @@ public class FireworksManager : MonoBehaviour
         GameObject label = labelPool.GetObject();
         label.transform.localScale = Vector3.one;
         label.transform.position = position;
-        label.GetComponent<ScoreLabel>().SetText("" + text, color);
+        label.GetComponent<ScoreLabel>().SetText(text, color);
         label.GetComponent<ScoreLabel>().ShowLabel(Returnlabel, labelStatic);
     }
 

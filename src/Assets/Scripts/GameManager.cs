@@ -111,9 +111,7 @@ public class GameManager : MonoBehaviour
 
     int GetMultiplier()
     {
-        int multiplier = FireworksManager.Instance.diffLevel + 1;
-
-        return multiplier;
+        return FireworksManager.Instance.diffLevel + 1;
     }
 
     internal void IncreaseDecreaseHP(float amount)

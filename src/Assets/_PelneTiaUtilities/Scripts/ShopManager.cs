@@ -78,8 +78,8 @@ public class ShopManager : MonoBehaviour
         fireworkShopItems = new List<ShopItem>();
 
         activePanel = ItemType.Skyline;
-        fireworkShuffle = PlayerPrefs.GetInt("fireworkShuffle", 0) == 1 ? true : false;
-        skylineShuffle = PlayerPrefs.GetInt("skylineShuffle", 0) == 1 ? true : false;
+        fireworkShuffle = PlayerPrefs.GetInt("fireworkShuffle", 0) == 1;
+        skylineShuffle = PlayerPrefs.GetInt("skylineShuffle", 0) == 1;
 
         SetToggle();
         GenerateShopItems();

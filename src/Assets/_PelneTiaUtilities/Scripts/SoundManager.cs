@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour
     {
         if (timer > 0)
         {
-            timer -= Time.deltaTime * 1f;
+            timer -= Time.deltaTime;
         }
         else if (timer <= 0 && countDown)
         {

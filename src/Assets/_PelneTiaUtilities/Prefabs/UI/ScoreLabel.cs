@@ -26,7 +26,7 @@ public class ScoreLabel : MonoBehaviour
 	internal void ShowLabel(Action<ScoreLabel> callBack = null, bool labelStatic = false)
 	{
 		float score = UnityEngine.Random.Range(100f, 150f);
-		if(labelStatic == true)
+		if(labelStatic)
 		{
 			score = 0;
 		}
