@@ -438,10 +438,10 @@ public class FireworksManager : MonoBehaviour
         label.transform.localScale = Vector3.one;
         label.transform.position = position;
         label.GetComponent<ScoreLabel>().SetText(text, color);
-        label.GetComponent<ScoreLabel>().ShowLabel(Returnlabel, labelStatic);
+        label.GetComponent<ScoreLabel>().ShowLabel(ReturnLabel, labelStatic);
     }
 
-    void Returnlabel(ScoreLabel label)
+    void ReturnLabel(ScoreLabel label)
     {
         labelPool.ReturnToPool(label.gameObject);
     }

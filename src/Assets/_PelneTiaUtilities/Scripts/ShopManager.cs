@@ -137,15 +137,15 @@ public class ShopManager : MonoBehaviour
 
     internal SkylineShopItem RandomSkyline(BackgroundParallax current)
     {
-        List<SkylineShopItem> r = skylines.Where(s => s.isLocked == false 
+        List<SkylineShopItem> candidates = skylines.Where(s => s.isLocked == false 
                                                 && s.name != "COMING SOON"
                                                 && s.parallax != current).ToList();
 
-        if(r.Count == 0)
+        if(candidates.Count == 0)
         {
             return skylines[0];   
         }
-        return r[Random.Range(0, r.Count)];
+        return candidates[Random.Range(0, candidates.Count)];
     }
 
     internal void ShuffleSkyline(BackgroundParallax current)
@@ -200,24 +200,24 @@ public class ShopManager : MonoBehaviour
 
     private ShopItem GetSelectedShopItem()
     {
-        List<ShopItem> i = skylineShopItems;
-        ShopItem selectedItem = i[0];
+        List<ShopItem> items = skylineShopItems;
+        ShopItem selectedItem = items[0];
 
         if(activePanel == ItemType.Firework)
         {
-            i = fireworkShopItems;
+            items = fireworkShopItems;
         }
 
         float minDistance = 1000f;
 
-        for (int index = 0; index < i.Count; index++)
+        for (int index = 0; index < items.Count; index++)
         {
-            float d = Mathf.Abs((Vector3.zero - i[index].transform.position).x);
+            float d = Mathf.Abs((Vector3.zero - items[index].transform.position).x);
             
             if(d < minDistance)
             {
                 minDistance = d;
-                selectedItem = i[index];
+                selectedItem = items[index];
             }
         }
         
@@ -401,14 +401,14 @@ public class ShopManager : MonoBehaviour
         int unlockedSiblingIndex = unlockedItem.transform.GetSiblingIndex();
         int selectedSiblingIndex = selected.transform.GetSiblingIndex();
 
-        Vector3 v1 = unlockedItem.transform.position;
-        Vector3 v2 = selected.transform.position;
+        Vector3 unlockedPosition = unlockedItem.transform.position;
+        Vector3 selectedPosition = selected.transform.position;
 
         selected.transform.localScale = Vector3.one * .8f;
         unlockedItem.transform.localScale = Vector3.one;
 
-        selected.transform.position = v1;
-        unlockedItem.transform.position = v2;
+        selected.transform.position = unlockedPosition;
+        unlockedItem.transform.position = selectedPosition;
 
         selected.transform.SetSiblingIndex(unlockedSiblingIndex);
         unlockedItem.transform.SetSiblingIndex(selectedSiblingIndex);

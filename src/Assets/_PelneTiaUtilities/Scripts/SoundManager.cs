@@ -62,19 +62,19 @@ public class SoundManager : MonoBehaviour
         {
             allowSound = false;
 
-            var ac = GetAvailableAudioSource();
+            var source = GetAvailableAudioSource();
 
             if(randomPitch)
             {
-                ac.pitch = UnityEngine.Random.Range(minPitch, maxPitch);
+                source.pitch = UnityEngine.Random.Range(minPitch, maxPitch);
             }
             else
             {
-                ac.pitch = 1;
+                source.pitch = 1;
             }
             
-            ac.clip = GetAudioClip(sfxName);
-            ac.Play();
+            source.clip = GetAudioClip(sfxName);
+            source.Play();
             timer = soundCooldownTime;
             countDown = true;
         }

@@ -25,10 +25,10 @@ public class ScoreLabel : MonoBehaviour
 
 	internal void ShowLabel(Action<ScoreLabel> callBack = null, bool labelStatic = false)
 	{
-		float score = UnityEngine.Random.Range(100f, 150f);
+		float rise = UnityEngine.Random.Range(100f, 150f);
 		if(labelStatic)
 		{
-			score = 0;
+			rise = 0;
 		}
 
 		myLabel.DOFade(1f, .2f);
@@ -37,7 +37,7 @@ public class ScoreLabel : MonoBehaviour
 		myLabel.DOFade(0f, 1.6f).SetDelay(.8f);
 		myOutline.DOFade(0f, 1.6f).SetDelay(.8f);
 
-		myRect.DOAnchorPosY(myRect.anchoredPosition.y + score, 2.4f).SetEase(Ease.OutCirc)
+		myRect.DOAnchorPosY(myRect.anchoredPosition.y + rise, 2.4f).SetEase(Ease.OutCirc)
 			.OnComplete(() => 
 				{
 					if(callBack != null)
