@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// One test a job of the game, played as the host plays it.
-public class JobTests : GameTest
+// One test for each thing the game does, played as the host plays it.
+public class FeatureTests : GameTest
 {
     [Fact]
     public void StartShowsTheMenuWithSavedHighscoreCoinsAndBanner()
